@@ -30,7 +30,7 @@ namespace UploadFile
                         Directory.CreateDirectory(path);
                     }
                     //定义文件名  
-                    string fileName = string.Format(@"{0}\UploadFile{1}.log",path, DateTime.Now.ToString("yyyyMMdd"));
+                    string fileName = Path.Combine(path, string.Format("UploadFile{0}.log", DateTime.Now.ToString("yyyyMMdd")));
 
                     // Clears attributes such as read-only that would make opening for append fail.
                     if (File.Exists(fileName) && File.GetAttributes(fileName) != FileAttributes.Normal)
