@@ -14,7 +14,6 @@ namespace UploadFile
         /// </summary>
         public string UploadFile(string url, string filename)
         {
-            string result = string.Empty;
             string res = string.Empty;
             WebClient wb = new WebClient();
 
@@ -39,8 +38,7 @@ namespace UploadFile
                 res = "0" + ex.ToString();
             }
             LogHelper.WriteLog(res);
-            result = res;
-            return result;
+            return res;
             
         }
         public class PicRespone
@@ -107,7 +105,7 @@ namespace UploadFile
                 // shape in the request.
                 data = JsonConvert.SerializeObject(reqMsgDict["data"]);
                 res = WebApiHelper.HttpPost(url,data,"application/json");
-                Dictionary<string, string> resDict = new Dictionary<string, string>();
+                Dictionary<string, string> resDict;
                 //此处是兼容返回格式{"Code":2,"Status":[{"Code":"1","Remark":null,"Text":"密码错误"}]}
                 try
                 {
